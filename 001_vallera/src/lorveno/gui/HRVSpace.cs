@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace lorveno.gui
+{
+    public partial class HRVSpace : UserControl
+    {
+        public HRVSpace()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using vallera.tokeniser;
+using vallera.robot;
+using FormsApp = System.Windows.Forms.Application;
+using vallera.browser;
+
+
+namespace css_plugin.application
+{
+    /// <summary>
+    /// Holds a function name together with the scope it is looked up in, so the function can be
+    /// called later.
+    /// </summary>
+    public class RHSFunctionPtr
+    {
+
+        public string fName;
+        public Scope fScope;
+
+        public RHSFunctionPtr(string n, Scope s)
+        {
+            fName=n;
+            fScope=s;
+        }
+    }
+}
