@@ -1,6 +1,5 @@
 using System;
 using vallera.system;
-using vallera.network;
 namespace css_plugin
 {
   /// <summary>

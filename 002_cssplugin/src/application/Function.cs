@@ -1,9 +1,6 @@
 using System;
 using vallera.tokeniser;
-using vallera.robot;
-using vallera.functions;
 using FormsApp = System.Windows.Forms.Application;
-using vallera.browser;
 
 namespace css_plugin.application
 {

@@ -2,7 +2,6 @@ using System;
 
 using vallera.tokeniser;
 using vallera.system;
-using vallera.robot;
 
 
 namespace css_plugin.application

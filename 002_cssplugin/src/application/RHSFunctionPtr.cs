@@ -1,7 +1,5 @@
 using vallera.tokeniser;
-using vallera.robot;
 using FormsApp = System.Windows.Forms.Application;
-using vallera.browser;
 
 
 namespace css_plugin.application

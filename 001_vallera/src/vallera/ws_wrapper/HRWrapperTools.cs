@@ -42,7 +42,7 @@ namespace vallera.ws_wrapper
 			return SuperWrapper(methodName, parameters, "SupportWS");
 		}
 
-		public static object SuperWrapperElemFactoryWS(string methodName, object[] parameters)
+		public static object SuperWrapperElemFactoryWS(string methodName, params object[] parameters)
 		{
 			return SuperWrapper(methodName, parameters, "ElemFactoryWS");
 		}
