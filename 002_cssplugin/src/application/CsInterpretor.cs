@@ -101,7 +101,6 @@ namespace css_plugin.application
 				}
 				decodeTokensTime = DateTime.Now - before;
 					
-				output = "";
 				// Seconds and milliseconds are joined with a comma. For example, 1.25 s prints as
 				// "1,250".
 				output += "tokeniseTime " + tokeniseTime.Seconds + "," + tokeniseTime.Milliseconds + HRTools.newLine;
@@ -2416,8 +2415,9 @@ namespace css_plugin.application
 			if(currentScope.scopeType == "object")
 				scopes.Add(new Scope("object_function"));
 			
-			scopes[scopes.Count-1].parentScope = currentScope;
-			currentScope = scopes[scopes.Count-1];
+			int frame = scopes.Count-1;
+			scopes[frame].parentScope = currentScope;
+			currentScope = scopes[frame];
 
 			// Each argument becomes a local instance of the declared type, so later assignments to
 			// the parameter are type-checked.
@@ -2464,11 +2464,11 @@ namespace css_plugin.application
 			if(fn.retType != null && ret == null)
 				throw new HRScriptExc("Function '" + name + "' must return a value at " + tokeniser.GetCharPos(tp), tp);
 			
-			// The function frame is popped, and then the caller's scope is restored from
-			// saveScope. saveScope covers the cases where currentScope was moved to a parent or
-			// base scope above.
-			currentScope = scopes[scopes.Count-1].parentScope;
-			scopes.RemoveAt(scopes.Count-1);
+			// The function frame is popped with the block scopes that a return left above it,
+			// and then the caller's scope is restored from saveScope. saveScope covers the cases
+			// where currentScope was moved to a parent or base scope above.
+			currentScope = scopes[frame].parentScope;
+			scopes.RemoveRange(frame, scopes.Count-frame);
 			
 			currentScope = saveScope;
 			

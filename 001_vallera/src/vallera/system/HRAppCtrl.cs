@@ -72,7 +72,7 @@ namespace vallera.system
                 // to end with a separator.
                 string[] pl = HRTools.GetAllPlugins(1 /*plugin type executable*/);
                 for (int i = 0; i < pl.Length; i++)
-                    pl[i] = HRConfig.pluginsFolder + pl[i];
+                    pl[i] = HRConfig.pluginsFolder + pl[i] + ".dll";
 
                 plugins = new Assembly[pl.Length];
 

@@ -88,6 +88,8 @@ namespace vallera.system
                         tcpChannelHost = val;
                     else if (configKey.Name == "tcpChannelPort")
                         tcpChannelPort = int.Parse(val);
+                    else if (configKey.Name == "wsUrl")
+                        wsUrl = val;
 
                 }
                
