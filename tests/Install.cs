@@ -55,7 +55,7 @@ namespace tests
 
     /// <summary>
     /// Answers the program's dialogs as a person would: every modal window that opens is handed
-    /// to act once, on the thread that shows it.
+    /// to act once each time it is shown, on the thread that shows it.
     /// </summary>
     public class Person : IDisposable
     {
@@ -75,6 +75,7 @@ namespace tests
                     if (f.Modal && f.Visible && !handled.Contains(f))
                     {
                         handled.Add(f);
+                        f.VisibleChanged += delegate { handled.Remove(f); };
                         Titles.Add(f.Text);
                         act(f);
                     }
@@ -82,7 +83,10 @@ namespace tests
             timer.Start();
         }
 
-        /// <summary>Types fileName in a file dialog, if given, then clicks the button.</summary>
+        /// <summary>
+        /// Types fileName in a file dialog, if given, then clicks the button, or OK where a notice
+        /// has no such button.
+        /// </summary>
         public static Person Clicking(string button, string fileName = null)
         {
             return new Person(f => Click(f, button, fileName));
@@ -96,12 +100,13 @@ namespace tests
                 if (fileName != null && box != null && box.DropDownStyle == ComboBoxStyle.DropDown)
                     box.Text = fileName;
             }
-            foreach (Control child in c.Controls)
-                if (child is Button && child.Text == button)
-                {
-                    ((Button)child).PerformClick();
-                    return;
-                }
+            foreach (string text in new string[] { button, "OK" })
+                foreach (Control child in c.Controls)
+                    if (child is Button && child.Text == text)
+                    {
+                        ((Button)child).PerformClick();
+                        return;
+                    }
             throw new InvalidOperationException("No button " + button + " in " + c.Text);
         }
 
