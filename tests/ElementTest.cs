@@ -72,10 +72,13 @@ namespace tests
             HRElementFactoryImpl f = Factory();
             string a = f.CreateElement("DataUpdate", "bob", "acme", null);
             string b = f.CreateElement("DataUpdate", "bob", "acme", null);
+            string c = f.CreateElement("DataUpdate", "bob", "acme", null);
+            f.CreateLink1to1Element(c, b, "owner", "bob", "acme", null);
             string link = f.CreateLink1to1Element(a, b, "owner", "bob", "acme", null);
             HRElementImpl l = Element(link);
             Assert.Equal(HRTools.GetINFromUI(a), l.GetEntryValueAt("HRE/Link1to1/ElementIN1"));
             Assert.Equal(new List<string> { HRTools.GetINFromUI(b) }, f.GetElementFilesLinkedTo(a, "owner"));
+            Assert.Equal(new List<string> { HRTools.GetINFromUI(c), HRTools.GetINFromUI(a) }, f.GetElementFilesLinkedTo(b, "owner"));
             Assert.Empty(f.GetElementFilesLinkedTo(a, "friend"));
         }
 

@@ -171,9 +171,9 @@ namespace vallera.element_manager
 			for (int i=0; i<fileArray.Count; i++)
 			{
 				HRElementImpl elem = new HRElementImpl(GetElementUI((string)fileArray[i]));
-				if(linkedTo != elem.GetEntryValueAt("HRE/Link1to1/ElementIN1"))
+				if(linkedTo == elem.GetEntryValueAt("HRE/Link1to1/ElementIN2"))
 					result.Add(elem.GetEntryValueAt("HRE/Link1to1/ElementIN1"));
-				if(linkedTo != elem.GetEntryValueAt("HRE/Link1to1/ElementIN2"))
+				if(linkedTo == elem.GetEntryValueAt("HRE/Link1to1/ElementIN1"))
 					result.Add(elem.GetEntryValueAt("HRE/Link1to1/ElementIN2"));
 			}
 			

@@ -1,0 +1,1 @@
+<%@ Application Inherits="a2im_web.Global" %>

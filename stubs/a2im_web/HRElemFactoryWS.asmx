@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="a2im_web.HRElemFactoryWS" %>
