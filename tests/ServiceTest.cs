@@ -22,7 +22,8 @@ namespace tests
             string built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/a2im_web"));
             Folder = Path.Combine(Path.GetTempPath(), "a2im_" + Guid.NewGuid().ToString("N"), "a2im_web") + "/";
             Install.Copy(built, Folder);
-            Directory.Delete(Folder + "run", true);
+            if (Directory.Exists(Folder + "run"))
+                Directory.Delete(Folder + "run", true);
             foreach (string f in Directory.GetFiles(Folder + "Elements"))
                 File.Delete(f);
             int port = Free(3523) ? 3523 : FreePort();
