@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using lorveno.gui;
@@ -26,6 +27,7 @@ namespace tests
                 if (c is HRButton)
                     button = (HRButton)c;
             Assert.Equal("C# Script", button.HRText);
+            Assert.Contains(launcher.Controls.Cast<Control>(), c => c is HRVSpace && c.Top == button.Bottom);
             button.button_Click(null, null);
             Form gui = Assert.Single(launcher.OwnedForms);
             Assert.Equal("css_plugin.GUI", gui.GetType().FullName);

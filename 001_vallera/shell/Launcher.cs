@@ -8,8 +8,8 @@ using vallera.system;
 namespace vallera.shell
 {
     /// <summary>
-    /// The start: reads config.xml, loads the plugins and shows one button per plugin; a click
-    /// opens the plugin's GUI window, owned by this launcher.
+    /// The start: reads config.xml, loads the plugins and shows one button per plugin, each with a
+    /// separator below it; a click opens the plugin's GUI window, owned by this launcher.
     /// </summary>
     public class Launcher : Form
     {
@@ -27,8 +27,6 @@ namespace vallera.shell
             int y = 0;
             for (int i = 0; i < plugins.Length; i++)
             {
-                if (i > 0)
-                    y = Place(new HRVSpace(), y);
                 Assembly plugin = plugins[i];
                 HRButton button = new HRButton();
                 button.HRText = HRTools.GetPluginUIName(plugin);
@@ -39,6 +37,7 @@ namespace vallera.shell
                     gui.Show(this);
                 };
                 y = Place(button, y);
+                y = Place(new HRVSpace(), y);
             }
             ClientSize = new Size(150, Math.Max(y, 24));
         }
