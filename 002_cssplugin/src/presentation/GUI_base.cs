@@ -36,13 +36,6 @@ namespace css_plugin.presentation
         protected virtual void menuHelpManual_Click(object sender, EventArgs e) { }
         protected virtual void menuAbout_Click(object sender, EventArgs e) { }
 
-        private MenuItem Item(string text, EventHandler click)
-        {
-            MenuItem m = new MenuItem(text);
-            m.Click += click;
-            return m;
-        }
-
         private void InitializeComponent()
         {
             this.editor = new TextBox();
@@ -50,14 +43,14 @@ namespace css_plugin.presentation
             this.userPlugins = new MenuItem("UserPlugins");
 
             this.mainMenu1.MenuItems.Add(new MenuItem("File", new MenuItem[] {
-                Item("Load", hrLoad_Click), Item("Save", hrSave_Click),
-                Item("Run", hrRun_Click), Item("Exit", menuExit_Click) }));
+                new MenuItem("Load", hrLoad_Click), new MenuItem("Save", hrSave_Click),
+                new MenuItem("Run", hrRun_Click), new MenuItem("Exit", menuExit_Click) }));
             this.mainMenu1.MenuItems.Add(new MenuItem("View", new MenuItem[] {
-                Item("Script", menuViewScript_Click), Item("Interp", menuViewInterp_Click),
-                Item("Output", menuViewOutput_Click), Item("Inspector", menuViewInspector_Click) }));
+                new MenuItem("Script", menuViewScript_Click), new MenuItem("Interp", menuViewInterp_Click),
+                new MenuItem("Output", menuViewOutput_Click), new MenuItem("Inspector", menuViewInspector_Click) }));
             this.mainMenu1.MenuItems.Add(this.userPlugins);
             this.mainMenu1.MenuItems.Add(new MenuItem("Help", new MenuItem[] {
-                Item("Manual", menuHelpManual_Click), Item("About", menuAbout_Click) }));
+                new MenuItem("Manual", menuHelpManual_Click), new MenuItem("About", menuAbout_Click) }));
 
             this.editor.Dock = DockStyle.Fill;
             this.editor.Multiline = true;
