@@ -259,7 +259,7 @@ namespace css_plugin.presentation
         protected override void menuHelpManual_Click(object sender, System.EventArgs e)
         {
             string fPath = HRConfig.pluginsFolder + "css_plugin_resources\\manual\\index.htm";
-            System.Diagnostics.Process TheProcess = System.Diagnostics.Process.Start("iexplore", "'" + fPath + "'");            
+            System.Diagnostics.Process TheProcess = System.Diagnostics.Process.Start("iexplore", "\"" + fPath + "\"");            
         }
     }
 }
