@@ -50,6 +50,48 @@ namespace tests
             Assert.StartsWith("Exec(/bin/true,x);", csi.GetOutput());
         }
 
+        /// <summary>Main of a class P holding members, with r handed back as the result.</summary>
+        static string Script(string members, string body)
+        {
+            return "using System;\nusing System.Collections.Generic;\nusing System.Windows.Forms;\nclass P\n{\n" + members +
+                "\n static void Main()\n {\n  string r = \"\";\n" + body + "\n  Environment.SetEnvironmentVariable(\"R\", r);\n }\n}\n";
+        }
+
+        [Theory]
+        // Mixed operand types keep their order.
+        [InlineData("", "double d = 10.5;\nfloat f = 2.5F;\nr = r + (d - 3) + \",\" + (d / 2) + \",\" + (d % 4) + \",\" + (f - 1);", "7.5,5.25,2.5,1.5")]
+        [InlineData("", "double d = 2.5;\nr = r + (d < 3) + \",\" + (d > 3) + \",\" + (d <= 2) + \",\" + (d >= 2);", "True,False,False,True")]
+        [InlineData("", "double d = -2.5;\nr = r + d + \",\" + (-d);", "-2.5,2.5")]
+        // A for loop tests its condition first; an else follows only the untaken branches.
+        [InlineData("", "int n = 0;\nfor (int i = 0; i < 0; i++)\n{\nn++;\n}\nr = r + n;", "0")]
+        [InlineData("", "int k = 2;\nif (k == 1)\n{\nr = r + \"one\";\n}\nelse if (k == 2)\n{\nif (k == 5)\n{\nr = r + \"five\";\n}\nr = r + \"two\";\n}\nelse\n{\nr = r + \"other\";\n}", "two")]
+        // return and break leave a try block as they do elsewhere; a throw closes the try block.
+        [InlineData(" static int F()\n {\n  try\n  {\n   return 1;\n  }\n  catch(Exception e)\n  {\n   return 2;\n  }\n  return 3;\n }",
+            "int n = 0;\nfor (int i = 0; i < 3; i++)\n{\ntry\n{\nbreak;\n}\ncatch(Exception e)\n{\nn++;\n}\n}\nr = r + F() + \",\" + n;", "1,0")]
+        [InlineData("", "int x = 1;\ntry\n{\nint x = 5;\nthrow new Exception(\"e\");\n}\ncatch(Exception e)\n{\nr = r + \"c\";\n}\nr = r + x;", "c1")]
+        // .NET instance fields, null arguments and null stores.
+        [InlineData("", "ValueTuple<int> v = new ValueTuple<int>(5);\nr = r + v.Item1;", "5")]
+        [InlineData("", "List<string> l = new List<string>();\nl.Add(null);\nException ex = new Exception(null);\nr = r + l.Count;", "1")]
+        [InlineData(" class Box\n {\n  string v;\n }", "Box b = new Box();\nb.v = \"x\";\nb.v = null;\nForm f = new Form();\nf.Tag = \"t\";\nf.Tag = null;\nr = r + (b.v == null) + \",\" + (f.Tag == null);", "True,True")]
+        public void ScriptsGiveWhatCSharpGives(string members, string body, string expected)
+        {
+            using (Person.Clicking("OK"))
+                Assert.Equal(expected, Result(Script(members, body)));
+        }
+
+        [Fact]
+        public void ScriptErrorInAnEventHandlerLetsTheCallerGoOn()
+        {
+            string script = Script(" static void Bad(object sender, EventArgs e)\n {\n  int x = zz;\n }",
+                "Button b = new Button();\nb.Click += new EventHandler(Bad);\nb.PerformClick();\nr = r + \"after\";");
+            using (Person person = Person.Clicking("OK"))
+            {
+                Run(script);
+                Assert.Contains("Compile time error", person.Titles);
+            }
+            Assert.Equal("after", Environment.GetEnvironmentVariable("R"));
+        }
+
         const string Prelude = "using System;\nclass P\n{\n static int Twice(int n)\n {\n  return n * 2;\n }\n int Inst()\n {\n  return 1;\n }\n";
 
         [Theory]

@@ -60,7 +60,7 @@ namespace tests
             Assert.True(Editor(gui).ReadOnly);
             Press(gui, "View", "Output");
             Assert.Contains("Exec(/bin/true,x);", Editor(gui).Text);
-            Assert.Contains("decodeTokensTime", Editor(gui).Text);
+            Assert.Matches(@"decodeTokensTime \d+,\d{3}\b", Editor(gui).Text);
             Press(gui, "View", "Script");
             Assert.Equal(script, Editor(gui).Text);
             Assert.False(Editor(gui).ReadOnly);

@@ -31,16 +31,15 @@ namespace css_plugin.application
         public void handler(object sender, EventArgs ev)
         {
             // Have to be careful here to reset things on exception
+            Scope currScope = csInterpretor.currentScope;
             try
             {
-                Scope currScope = csInterpretor.currentScope;
                 // The handler runs in the scope it was registered with, then the caller's scope is
-                // put back.
+                // put back, also when the handler fails.
                 csInterpretor.currentScope = scopeToUse;
                 csInterpretor.ExecuteFunction(funcName, null,
                     new Type[] { typeof(System.Object), typeof(EventArgs) },
                     new object[] { sender, ev }, tokenPos, true);
-                csInterpretor.currentScope = currScope;
             }
             catch (HRScriptExc e)
             {
@@ -61,6 +60,10 @@ namespace css_plugin.application
                     csInterpretor.errorTokenPos = -1;
                     csInterpretor.errorTokenLength = -1;
                 }
+            }
+            finally
+            {
+                csInterpretor.currentScope = currScope;
             }
         }
     }  

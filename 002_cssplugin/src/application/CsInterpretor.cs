@@ -101,10 +101,10 @@ namespace css_plugin.application
 				}
 				decodeTokensTime = DateTime.Now - before;
 					
-				// Seconds and milliseconds are joined with a comma. For example, 1.25 s prints as
-				// "1,250".
-				output += "tokeniseTime " + tokeniseTime.Seconds + "," + tokeniseTime.Milliseconds + HRTools.newLine;
-				output += "decodeTokensTime " + decodeTokensTime.Seconds + "," + decodeTokensTime.Milliseconds + HRTools.newLine;
+				// Whole seconds and three-digit milliseconds are joined with a comma. For example,
+				// 1.05 s prints as "1,050" and 61 s as "61,000".
+				output += "tokeniseTime " + (int)tokeniseTime.TotalSeconds + "," + tokeniseTime.Milliseconds.ToString("000") + HRTools.newLine;
+				output += "decodeTokensTime " + (int)decodeTokensTime.TotalSeconds + "," + decodeTokensTime.Milliseconds.ToString("000") + HRTools.newLine;
 			}
 		}
 		
@@ -287,6 +287,10 @@ namespace css_plugin.application
 		private object DecodeTokens(ref int i, int endToken, bool highestLevel)
 		{		
 			int i0 = i;
+			// The block scopes that this call opens are closed again when a runtime exception or
+			// a control signal leaves it before their "}".
+			int nbScopes = scopes.Count;
+			Scope scope0 = currentScope;
 			
 			try
 			{
@@ -485,7 +489,9 @@ namespace css_plugin.application
 					else
 					{
 						i += 2;		
-						IfCondition(ref i, ref matchEnd, endToken);
+						// Set after the body, so that an if nested in it does not decide a
+						// following else.
+						lastIfTrue = IfCondition(ref i, ref matchEnd, endToken);
 					}
 					
 					elseAllowed = false;
@@ -1050,7 +1056,7 @@ namespace css_plugin.application
 											else if(evf != null)
 												ret = (object)evf;
 											else if(fif != null)
-												ret = fif.GetValue(null);
+												ret = fif.GetValue(ret);
 											else
 												throw new HRScriptExc("Can't resolve '" + names[j] + "' in '" + tokeniser.GetTokenAt(i) + "' at " + tokeniser.GetCharPos(i),i);
 										}
@@ -1110,10 +1116,12 @@ namespace css_plugin.application
 			}
 			catch(HRScriptCtrl hrc)
 			{
+				CloseScopes(nbScopes, scope0);
 				throw hrc;
 			}
 			catch(Exception e)
 			{
+				CloseScopes(nbScopes, scope0);
 				if(highestLevel)
 				{
 					HRLogger.GUIInfo("Error at " + tokeniser.GetCharPos(i0) + ". " + e.Message + HRTools.newLine + e.StackTrace, "Script error");
@@ -1124,6 +1132,18 @@ namespace css_plugin.application
 				else
 					throw e;
 			}
+		}
+		
+		/// <summary>
+		/// Drops the unnamed scopes opened since the list held nbScopes, as their "}" would, and
+		/// makes scope current again.
+		/// </summary>
+		private void CloseScopes(int nbScopes, Scope scope)
+		{
+			for(int k = scopes.Count-1; k >= nbScopes; k--)
+				if(scopes[k].fullName == "")
+					scopes.RemoveAt(k);
+			currentScope = scope;
 		}
 		
 		/// <summary>
@@ -1330,8 +1350,8 @@ namespace css_plugin.application
 	    	output += HRTools.newLine;
 	    	
 	    	// The interpreter blocks until the started process exits.
-	    	Process p = Process.Start(cmd, args);
-	    	p.WaitForExit();
+	    	using(Process p = Process.Start(cmd, args))
+	    		p.WaitForExit();
 	    }
 	    
 	    private object MethodCall(string typeName, string methName, Type[] types, object[] vals, bool stat, int tp)
@@ -1350,7 +1370,7 @@ namespace css_plugin.application
 				t = GetEndObject(typeName, tp).GetType();
 			}
 			
-			System.Reflection.MethodInfo mif = t.GetMethod(methName, types);
+			System.Reflection.MethodInfo mif = t.GetMethod(methName, TypesForNullArgs(t, methName, types));
 			if(mif == null)
 				throw new HRScriptExc("No method '" + methName + "' on type '" + typeName + "' at " + tokeniser.GetCharPos(tp), tp);
 
@@ -1364,6 +1384,34 @@ namespace css_plugin.application
 			return ret;
 		}
 	    
+		/// <summary>
+		/// A null argument has no type, and GetMethod and GetConstructor throw on a null in types.
+		/// Where there is one, the parameter types of the first public method called name, or
+		/// constructor when name is null, that fits the arguments are given instead; a null
+		/// fits any parameter that is not a value type.
+		/// </summary>
+		private static Type[] TypesForNullArgs(Type t, string name, Type[] types)
+		{
+			if(Array.IndexOf(types, null) < 0)
+				return types;
+			System.Reflection.MethodBase[] candidates = name == null ? (System.Reflection.MethodBase[])t.GetConstructors() : t.GetMethods();
+			foreach(System.Reflection.MethodBase mb in candidates)
+			{
+				System.Reflection.ParameterInfo[] ps = mb.GetParameters();
+				if((name != null && mb.Name != name) || ps.Length != types.Length)
+					continue;
+				Type[] fit = new Type[ps.Length];
+				for(int k = 0; k < ps.Length && fit != null; k++)
+					if(types[k] == null ? ps[k].ParameterType.IsValueType : !ps[k].ParameterType.IsAssignableFrom(types[k]))
+						fit = null;
+					else
+						fit[k] = ps[k].ParameterType;
+				if(fit != null)
+					return fit;
+			}
+			return types;
+		}
+		
 		private object ConstructorCall(string typeName, Type[] types, object[] vals, int tp)
 		{
 			if(GetScopeType(typeName) != null)
@@ -1398,7 +1446,7 @@ namespace css_plugin.application
 				}
 				else
 				{
-					System.Reflection.ConstructorInfo cif = t.GetConstructor(types);
+					System.Reflection.ConstructorInfo cif = t.GetConstructor(TypesForNullArgs(t, null, types));
 					return cif.Invoke(vals);
 				}
 			}
@@ -1417,7 +1465,7 @@ namespace css_plugin.application
 			// Builds a reflection name for a generic type with one type argument. For List<int>,
 			// this is "List`1[System.Int32]".
 			Type t = HRTools.GetType(genericName+"`1["+typeName+"]");
-			System.Reflection.ConstructorInfo cif = t.GetConstructor(types);
+			System.Reflection.ConstructorInfo cif = t.GetConstructor(TypesForNullArgs(t, null, types));
 			return cif.Invoke(vals);
 		}
 		
@@ -1501,9 +1549,9 @@ namespace css_plugin.application
 								if(index == -1)
 								{
 									// Plain assignments to script fields must match the declared
-									// type. Indexed stores rely on the array or indexer to reject
-									// bad values.
-									if(!(inst.t.IsAssignableFrom(rhsValue.GetType())))
+									// type, null excepted. Indexed stores rely on the array or
+									// indexer to reject bad values.
+									if(rhsValue != null && !(inst.t.IsAssignableFrom(rhsValue.GetType())))
 										throw new HRScriptExc("Can't assign rhs to lhs at " + tokeniser.GetCharPos(tp), tp);
 									inst.o = rhsValue;
 								}
@@ -1547,7 +1595,7 @@ namespace css_plugin.application
 						{
 							if(index == -1)
 							{
-								if(!(pif.PropertyType.IsAssignableFrom(rhsValue.GetType())))
+								if(rhsValue != null && !(pif.PropertyType.IsAssignableFrom(rhsValue.GetType())))
 									throw new HRScriptExc("Can't assign rhs to lhs at " + tokeniser.GetCharPos(tp), tp);
 								pif.SetValue(ret,rhsValue,null);
 							}
@@ -1662,7 +1710,8 @@ namespace css_plugin.application
 			{
 				// If the first attempt fails, the operands are retried in swapped order with
 				// onlySwitchable set. This lets the mixed int, float and double branches cover
-				// both operand orders with a single block each.
+				// both operand orders with a single block each; "-", "/" and "%" put the
+				// operands back in their order there.
 				return ArithmeticOpSwitch(val1, val2, tp, op, false);
 			}
 			catch(Exception)
@@ -1696,6 +1745,11 @@ namespace css_plugin.application
 						if(op == "+") return (float) val2;
 						if(op == "-") return -(float) val2;
 					}				
+					if(val1 == null && val2.GetType() == typeof(double))
+					{
+						if(op == "+") return (double) val2;
+						if(op == "-") return -(double) val2;
+					}
 					throw new HRScriptExc("Couldn't handle null LHS in ArithmeticOp at " + tokeniser.GetCharPos(tp), tp);
 				}
 				
@@ -1733,26 +1787,26 @@ namespace css_plugin.application
 			if(val1.GetType() == typeof(int) && val2.GetType() == typeof(float))
 			{
 				if(op == "+") return (int) val1 + (float) val2;
-				if(op == "-") return (int) val1 - (float) val2;
+				if(op == "-") return onlySwitchable ? (float) val2 - (int) val1 : (int) val1 - (float) val2;
 				if(op == "*") return (int) val1 * (float) val2;
-				if(op == "/") return (int) val1 / (float) val2;
-				if(op == "%") return (int) val1 % (float) val2;
+				if(op == "/") return onlySwitchable ? (float) val2 / (int) val1 : (int) val1 / (float) val2;
+				if(op == "%") return onlySwitchable ? (float) val2 % (int) val1 : (int) val1 % (float) val2;
 			}
 			if(val1.GetType() == typeof(int) && val2.GetType() == typeof(double))
 			{
 				if(op == "+") return (int) val1 + (double) val2;
-				if(op == "-") return (int) val1 - (double) val2;
+				if(op == "-") return onlySwitchable ? (double) val2 - (int) val1 : (int) val1 - (double) val2;
 				if(op == "*") return (int) val1 * (double) val2;
-				if(op == "/") return (int) val1 / (double) val2;
-				if(op == "%") return (int) val1 % (double) val2;
+				if(op == "/") return onlySwitchable ? (double) val2 / (int) val1 : (int) val1 / (double) val2;
+				if(op == "%") return onlySwitchable ? (double) val2 % (int) val1 : (int) val1 % (double) val2;
 			}
 			if(val1.GetType() == typeof(float) && val2.GetType() == typeof(double))
 			{
 				if(op == "+") return (float) val1 + (double) val2;
-				if(op == "-") return (float) val1 - (double) val2;
+				if(op == "-") return onlySwitchable ? (double) val2 - (float) val1 : (float) val1 - (double) val2;
 				if(op == "*") return (float) val1 * (double) val2;
-				if(op == "/") return (float) val1 / (double) val2;
-				if(op == "%") return (float) val1 % (double) val2;
+				if(op == "/") return onlySwitchable ? (double) val2 / (float) val1 : (float) val1 / (double) val2;
+				if(op == "%") return onlySwitchable ? (double) val2 % (float) val1 : (float) val1 % (double) val2;
 			}		
 			
 			throw new Exception("Couldn't handle type in ArithmeticOp. This should never show");
@@ -1778,7 +1832,8 @@ namespace css_plugin.application
 			{
 				try
 				{
-					return RelationalOpSwitch(val2, val1, tp, op, true);
+					// Swapped operands take the mirrored comparison: a < b is b > a.
+					return RelationalOpSwitch(val2, val1, tp, op == "<" ? ">" : op == ">" ? "<" : op == "<=" ? ">=" : op == ">=" ? "<=" : op, true);
 				}
 				catch(Exception)
 				{
@@ -1972,6 +2027,11 @@ namespace css_plugin.application
 			
 			while(true)
 			{
+				// eval condition, before each body run
+				i = condI;
+				object o = DecodeTokens(ref i, -2);
+				if(!(bool)o)
+					break;
 				i = loopI;
 				try
 				{
@@ -1994,15 +2054,9 @@ namespace css_plugin.application
 					else
 						throw hrc;
 				}
-				// After each body run, the step expression runs and then the condition is
-				// evaluated.
+				// After each body run, the step expression runs.
 				i = endI;
 				DecodeTokens(ref i, -2); // get and consume end expresion
-				// eval condition
-				i = condI;
-				object o = DecodeTokens(ref i, -2);
-				if(!(bool)o)
-					break;
 			}
 	    	// Execution resumes after the loop, at the end found by the pattern match.
 	    	i = i0;
@@ -2101,6 +2155,11 @@ namespace css_plugin.application
 				// only. They never reach the script's catch clauses; only runtime exceptions are
 				// caught.
 				throw new HRScriptExc(hre.tp);
+			}
+			catch(HRScriptCtrl hrc)
+			{
+				// return, break and continue leave the try block; the catch clauses are not run.
+				throw hrc;
 			}
 			catch(Exception e)
 			{
@@ -2387,7 +2446,7 @@ namespace css_plugin.application
 				object o = GetEndObject(typeName, tp);
 				if(o.GetType() == typeof(Scope) && ((Scope)o).baseClass != null)
 					o = ((Scope)o).baseObject;
-				System.Reflection.MethodInfo mif = o.GetType().GetMethod(name, argTypes);
+				System.Reflection.MethodInfo mif = o.GetType().GetMethod(name, TypesForNullArgs(o.GetType(), name, argTypes));
 				return mif.Invoke(o, argVals);
 			}
 			// If the object derives from a script class, the lookup is repeated inside the base
@@ -2464,9 +2523,9 @@ namespace css_plugin.application
 			if(fn.retType != null && ret == null)
 				throw new HRScriptExc("Function '" + name + "' must return a value at " + tokeniser.GetCharPos(tp), tp);
 			
-			// The function frame is popped with the block scopes that a return left above it,
-			// and then the caller's scope is restored from saveScope. saveScope covers the cases
-			// where currentScope was moved to a parent or base scope above.
+			// The function frame is popped with any scope still above it, and then the caller's
+			// scope is restored from saveScope. saveScope covers the cases where currentScope was
+			// moved to a parent or base scope above.
 			currentScope = scopes[frame].parentScope;
 			scopes.RemoveRange(frame, scopes.Count-frame);
 			
