@@ -121,6 +121,18 @@ namespace tests
             using (Person.Clicking("Open", file))
                 Press(gui, "File", "Load");
             Assert.Equal("class Saved { }", Editor(gui).Text);
+            // A folder that takes no files, and a file held by another program, are reported.
+            using (Person person = Person.Clicking("Save", "/proc/saved.css"))
+            {
+                Press(gui, "File", "Save");
+                Assert.Contains("File error", person.Titles);
+            }
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            using (Person person = Person.Clicking("Open", file))
+            {
+                Press(gui, "File", "Load");
+                Assert.Contains("File error", person.Titles);
+            }
             gui.Close();
         }
 
@@ -128,6 +140,12 @@ namespace tests
         public void UserPluginRunsAndIsShownAgainOnSecondClick()
         {
             Form gui = Open();
+            using (new FileStream(HRConfig.installRoot + "UserPlugins/Hello.css", FileMode.Open, FileAccess.Read, FileShare.None))
+            using (Person person = Person.Clicking("OK"))
+            {
+                Press(gui, "UserPlugins", "Hello.css");
+                Assert.Equal(new[] { "File error" }, person.Titles.ToArray());
+            }
             string label = null;
             using (new Person(f =>
             {

@@ -89,7 +89,15 @@ namespace css_plugin.presentation
             // name set in the constructor.
             string filePath = HRConfig.installRoot+"UserPlugins/"+item;
             StreamReader sr;
-            sr = new StreamReader(filePath);
+            // A file that can't be opened leaves sr null, which is reported below.
+            try
+            {
+                sr = new StreamReader(filePath);
+            }
+            catch (Exception)
+            {
+                sr = null;
+            }
             if (sr == null)
             {
                 HRLogger.GUIInfo("Can't read from file "+filePath,
@@ -119,7 +127,14 @@ namespace css_plugin.presentation
             // Appends the file name to the output text with no separator.
             output+=currentFileName;
             StreamWriter sw;
-            sw = new StreamWriter(currentFileName);
+            try
+            {
+                sw = new StreamWriter(currentFileName);
+            }
+            catch (Exception)
+            {
+                sw = null;
+            }
             if (sw == null)
             {
                 HRLogger.GUIInfo("Can't write to file "+currentFileName,
@@ -141,7 +156,14 @@ namespace css_plugin.presentation
             currentFileName=open.FileName;
             output+=currentFileName;
             StreamReader sr;
-            sr = new StreamReader(currentFileName);
+            try
+            {
+                sr = new StreamReader(currentFileName);
+            }
+            catch (Exception)
+            {
+                sr = null;
+            }
             if (sr == null)
             {
                 HRLogger.GUIInfo("Can't read from file "+currentFileName,

@@ -66,11 +66,20 @@ namespace css_plugin.presentation
         }
         string[] GetTypes(string searchBase)
         {
-            // Assembly.Load takes the display name picked in the list; an unknown name throws
-            // rather than returning null.
-            Assembly toSearch = Assembly.Load(searchBase);
+            // Assembly.Load takes the display name picked in the list. An assembly that can't be
+            // loaded, or whose types can't all be resolved, gives null, which the caller reports.
+            Assembly toSearch;
+            Type[] types;
+            try
+            {
+                toSearch = Assembly.Load(searchBase);
+                types = toSearch.GetTypes();
+            }
+            catch (Exception)
+            {
+                return null;
+            }
             List<string> typeList = new List<string>();
-            Type[] types = toSearch.GetTypes();
             for (int i = 0; i < types.Length; i++)
             {
                 typeList.Add("" + types[i].FullName);
