@@ -33,6 +33,25 @@ namespace tests
             Assert.Equal(0, new HRSecurityImpl().IsAuthorised(user, "elsewhere", password, plugin));
         }
 
+        [Fact]
+        public void SuperAdministratorPasswordIsASetting()
+        {
+            Install.ClearElements();
+            string conf = Install.Root + "admin.xml";
+            File.WriteAllText(conf, "<Root><superAdminPassword>s3cret</superAdminPassword></Root>");
+            HRAppCtrl.Init(new string[] { "-confFile", conf }, Install.Root);
+            try
+            {
+                Assert.Equal(-1, new HRSecurityImpl().IsAuthorised("hradmin", "acme", "s3cret", "CSS"));
+                Assert.Equal(0, new HRSecurityImpl().IsAuthorised("hradmin", "acme", "other", "CSS"));
+            }
+            finally
+            {
+                HRConfig.superAdminPassword = null;
+                Install.Init();
+            }
+        }
+
         static string StoredVersion(HRElementFactoryImpl f)
         {
             string ui = Assert.Single(f.GetElementFilesFromMetaUI("DataUpdate", "acme"));

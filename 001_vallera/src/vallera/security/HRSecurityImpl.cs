@@ -15,7 +15,8 @@ namespace vallera.security
 
 		public int IsAuthorised(string log, string hrCorp, string pass, string plugin)
 		{
-			if ((log == "hradmin")&&(pass == "SUPER_ADMIN_PASSWORD_PLACEHOLDER")) // super administrator
+			// super administrator, whose password is a setting
+			if ((log == "hradmin")&&!string.IsNullOrEmpty(HRConfig.superAdminPassword)&&(pass == HRConfig.superAdminPassword))
 				return -1;
 
 			List<string> elementArray = HRTools.GetHRElementFactory().GetElementFilesFromMetaUI("Authorisation", hrCorp);

@@ -28,6 +28,11 @@ namespace vallera.system
         public static string tcpChannelHost;
         public static int tcpChannelPort;
         public static string wsUrl;
+        /// <summary>
+        /// Password of the built-in "hradmin" super administrator; unset or empty, that account is
+        /// refused.
+        /// </summary>
+        public static string superAdminPassword;
 
 		/// <summary>
 		/// refer a file relative to the project root directory
@@ -90,6 +95,8 @@ namespace vallera.system
                         tcpChannelPort = int.Parse(val);
                     else if (configKey.Name == "wsUrl")
                         wsUrl = val;
+                    else if (configKey.Name == "superAdminPassword")
+                        superAdminPassword = val;
 
                 }
                
