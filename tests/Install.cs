@@ -44,12 +44,13 @@ namespace tests
             HRAppCtrl.Init(new string[0], Root);
         }
 
-        /// <summary>Empties the elements folder.</summary>
+        /// <summary>Empties the elements folder, and the element factory's list of it.</summary>
         public static void ClearElements()
         {
             Init();
             foreach (string f in Directory.GetFiles(HRConfig.elementsFolder))
                 File.Delete(f);
+            vallera.element_manager.HRElementFactoryImpl.GetInstance().GenerateNewId();
         }
     }
 

@@ -91,6 +91,19 @@ namespace tests
         }
 
         [Fact]
+        public void FailedUpdateRunsAgainAtTheNextStart()
+        {
+            Install.ClearElements();
+            HRConfig.pluginsFolder = Install.Root + "nowhere/";
+            Assert.Throws<FileNotFoundException>(() => HRDBUpdate.PerformUpdate("bob", "acme"));
+            Install.Init();
+            string meta = HRConfig.metaElementsFolder + "Link1to1.xml";
+            File.WriteAllText(meta, "<Link1to1/>");
+            Assert.Equal(1, HRDBUpdate.PerformUpdate("bob", "acme"));
+            Assert.Contains("ElementIN1", File.ReadAllText(meta));
+        }
+
+        [Fact]
         public void TwoVersionElementsAreAnError()
         {
             Install.ClearElements();

@@ -19,9 +19,20 @@ namespace vallera.system
             if (!IsUpdateNeeded("DataUpdate", ref curVersion, userName, corpName))
                 return curVersion;
             
-            UpdateMetaElements(userName, corpName);
+            try
+            {
+                UpdateMetaElements(userName, corpName);
 
-            UpdateElements(userName, corpName);
+                UpdateElements(userName, corpName);
+            }
+            catch (Exception)
+            {
+                // The DataUpdate element already carries the new version. Without it, the next
+                // start finds an update needed and runs it again.
+                foreach (string marker in HRElementFactoryImpl.GetInstance().GetElementFilesFromMetaUI("DataUpdate", corpName))
+                    HRElementFactoryImpl.GetInstance().DeleteElementUI(marker);
+                throw;
+            }
 
             return curVersion;
         }
@@ -138,9 +149,10 @@ namespace vallera.system
                 updater.Invoke(null, new object[] { curDataUpdate });
                 curDataUpdate.SetAttributeValueAt("HRE/" + metaElementName, "version", "" + (updateVersion + 1));
             }
-            catch (HRException e)
+            catch (TargetInvocationException e) when (e.InnerException is HRException)
             {
-                throw new HRException("Error getting/setting fields in old or current (new) element", e, false);
+                // The step runs through reflection, which wraps what it throws.
+                throw new HRException("Error getting/setting fields in old or current (new) element", e.InnerException, false);
             }
             HRElementFactoryImpl.GetInstance().SaveElementUI(userName, elem, curDataUpdate.SerialiseHRElementImpl(), null);
 
