@@ -113,6 +113,21 @@ namespace tests
         }
 
         [Fact]
+        public void RollingBackTheLastHistoryDeletesTheElementsOwnFile()
+        {
+            HRElementFactoryImpl f = Factory();
+            string a = f.CreateElement("Link1to1", "bob", "acme", null);
+            // A copy saved under another file keeps the name of the original.
+            HRElementImpl copy = Element(a);
+            copy.SetXMLFileName("Link1to1_77");
+            copy.Save("bob", null);
+            copy.SetEntryValueAt("HRE/Link1to1/ElementIN1", "first");
+            copy.Save("bob", null);
+            f.RollbackElementUI("bob", copy.GetUI(), "HRE/History0", null);
+            Assert.Equal(new[] { HRTools.GetINFromUI(a) + ".xml" }, f.GetAllElementNames());
+        }
+
+        [Fact]
         public void TypedSetChecksEachType()
         {
             HRElementImpl e = new HRElementImpl(HRElementFactoryImpl.GetInstance().Instantiate("Link1to1", "bob", "acme"));

@@ -70,6 +70,18 @@ namespace tests
         }
 
         [Fact]
+        public void ReplaceNodesCopiesAttributesAndTextFromAnotherDocument()
+        {
+            XmlDocument dst = new XmlDocument();
+            dst.LoadXml("<HRE><!--c--><Item t='a'>1</Item><Item t='b'>2</Item></HRE>");
+            XmlDocument src = new XmlDocument();
+            src.LoadXml("<Snap><HRE><!--c--><Item t='ws'>9</Item></HRE></Snap>");
+            HRTools.ReplaceNodesRecursive(dst.DocumentElement, src.DocumentElement.FirstChild);
+            Assert.Equal("<HRE><!--c--><Item t=\"ws\">9</Item><Item t=\"ws\">9</Item></HRE>", dst.OuterXml);
+            Assert.Equal("<Item t=\"ws\">9</Item>", src.DocumentElement.FirstChild.LastChild.OuterXml);
+        }
+
+        [Fact]
         public void TokeniserKeepsStringsDropsCommentsAndGivesPositions()
         {
             Tokeniser t = new Tokeniser("a = \"x y\\t\"; /* c */ b++;;;\r\nc=\" \";");
@@ -82,6 +94,9 @@ namespace tests
             t.GetTokenPos(12, ref pos, ref length);
             Assert.Equal(29, pos);
             Assert.Equal("2;1", t.GetCharPos(12));
+            t = new Tokeniser("s = \"a\\\\b\";");
+            Assert.True(t.Tokenise());
+            Assert.Equal("a\\b", t.GetTokenAt(3));
             using (Person person = Person.Clicking("OK"))
             {
                 Assert.Throws<HRException>(() => new Tokeniser("a = 1; /* open").Tokenise());

@@ -36,6 +36,17 @@ namespace tests
         }
 
         [Fact]
+        public void PluginsLoadAgainAfterAFailedLoad()
+        {
+            typeof(HRAppCtrl).GetField("plugins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Install.Init();
+            HRConfig.pluginsFolder = Install.Root + "nowhere/";
+            Assert.Throws<HRException>(() => HRAppCtrl.LoadPlugins2());
+            Install.Init();
+            Assert.Equal("css_plugin", Assert.Single(HRAppCtrl.LoadPlugins2()).GetName().Name);
+        }
+
+        [Fact]
         public void ConfFileArgumentOverridesTheDefaultConfig()
         {
             string dir = Install.Root + "other/";

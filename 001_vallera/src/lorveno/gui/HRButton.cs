@@ -15,9 +15,10 @@ namespace lorveno.gui
         // * GET/SET
         public string HRText { get { return button.Text; } set { button.Text = value; } }
         /// <summary>
-        /// Each set loads a new Bitmap from the file path, and the previous image is not disposed.
+        /// Each set loads a new Bitmap from the file path and disposes the previous image, which
+        /// releases its file.
         /// </summary>
-        public string HRImage { set { pictureBox.Image = new Bitmap(value); } }
+        public string HRImage { set { Image old = pictureBox.Image; pictureBox.Image = new Bitmap(value); if (old != null) old.Dispose(); } }
 
         // * events
         public void button_Click(object sender, EventArgs e) { OnClick(e); }

@@ -442,7 +442,7 @@ namespace vallera.element_manager
 			// Once no history remains, the element is deleted through the factory.
 			if (nbHistories == 0) // element is not used anymore, rid of it
 			{
-				HRTools.GetHRElementFactory().DeleteElementUI(xmlFileName+"("+GetEntryValueAt("HRE/Common/Name")+")");
+				HRTools.GetHRElementFactory().DeleteElementUI(GetUI());
 			}
 		}
 
@@ -715,9 +715,8 @@ namespace vallera.element_manager
 		{
 			int i = GetEntryIndex (entry);
 			XmlNode node = GetNodeAt (i);
-			// The attribute parameter is ignored: the "version" attribute is always read. A node
-			// without one makes this throw.
-			XmlAttribute xmlAtt = (XmlAttribute)node.Attributes.GetNamedItem ("version");
+			// A node without the attribute makes this throw.
+			XmlAttribute xmlAtt = (XmlAttribute)node.Attributes.GetNamedItem (attribute);
 			return xmlAtt.Value;
 		}
 
@@ -725,7 +724,7 @@ namespace vallera.element_manager
 		{
 			int i = GetEntryIndex (entry);
 			XmlNode node = GetNodeAt (i);
-			XmlAttribute xmlAtt = (XmlAttribute)node.Attributes.GetNamedItem ("version");
+			XmlAttribute xmlAtt = (XmlAttribute)node.Attributes.GetNamedItem (attribute);
 			xmlAtt.Value = value;
 		}
 

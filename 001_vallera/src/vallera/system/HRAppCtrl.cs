@@ -58,8 +58,8 @@ namespace vallera.system
         static Assembly[] plugins = null;
         /// <summary>
         /// Loads the plugin assemblies once and caches them, so later calls return the same array
-        /// without reading the folder again. If a load fails, the array may be left partly filled,
-        /// and the next call returns it as it is.
+        /// without reading the folder again. If a load fails, nothing is cached, and the next call
+        /// loads them again.
         /// </summary>
         public static Assembly[] LoadPlugins2()
         {
@@ -96,6 +96,7 @@ namespace vallera.system
             }
             catch (Exception e)
             {
+                plugins = null;
                 throw new HRException("Error while loading plugins from " + HRConfig.pluginsFolder, e,  false);
             }
             return plugins;

@@ -71,7 +71,8 @@ namespace vallera.system
         /// For every node under src whose path, taken relative to src's parent, equals a node path
         /// in dst, the dst node's attributes are replaced by src's and, for text-only nodes, its
         /// text is copied. Paths are not unique, so repeated siblings with the same name all
-        /// receive the values of each matching src node in turn, and the last one wins.
+        /// receive the values of each matching src node in turn, and the last one wins. Nodes
+        /// without attributes, such as comments, are left as they are.
         /// </summary>
         public static void ReplaceNodesRecursive(XmlNode dst, XmlNode src)
         {
@@ -92,20 +93,21 @@ namespace vallera.system
                     string path_dst = GetNodePath(nodes[i]);
                     // Recomputed for each dst node even though it depends only on j.
                     string path_src = GetNodePath(nodes2[j]).Substring(path.Length);
-                    if (path_dst == path_src)
+                    if (path_dst == path_src && nodes[i].Attributes != null)
                     {
                         nodes[i].Attributes.RemoveAll();
                         // Walking backwards while prepending keeps src's attribute order. Prepend
-                        // is given src's attribute objects, not copies.
+                        // is given copies imported into dst's document, so src keeps its own.
                         for (int k = nodes2[j].Attributes.Count - 1; k >= 0; k--)
-                            nodes[i].Attributes.Prepend(nodes2[j].Attributes[k]);
+                            nodes[i].Attributes.Prepend((XmlAttribute)nodes[i].OwnerDocument.ImportNode(nodes2[j].Attributes[k], true));
 
                         // Text is copied only when at least one side holds a single text child.
                         // Nodes with element children keep their own children.
-                        if ((nodes[i].ChildNodes.Count != 1 ||
+                        if (((nodes[i].ChildNodes.Count != 1 ||
                             nodes[i].ChildNodes[0].NodeType != XmlNodeType.Text) &&
                             (nodes2[j].ChildNodes.Count != 1 ||
-                            nodes2[j].ChildNodes[0].NodeType != XmlNodeType.Text))
+                            nodes2[j].ChildNodes[0].NodeType != XmlNodeType.Text)) ||
+                            nodes[i].SelectSingleNode("*") != null)
                             continue;
 
                         nodes[i].InnerText = nodes2[j].InnerText;
@@ -285,9 +287,8 @@ namespace vallera.system
                     theType = Type.GetType(usings[j] + "." + typeName + "," + assemblies[i]);
                     if (theType != null)
                         return theType;
-                    // This repeats the typeName2 lookup done above and does not use the using
-                    // prefix.
-                    theType = Type.GetType(typeName2 + "," + assemblies[i]);
+                    // The nested form of the name, relative to the using.
+                    theType = Type.GetType(usings[j] + "." + typeName2 + "," + assemblies[i]);
                     if (theType != null)
                         return theType;
                 }

@@ -154,8 +154,12 @@ namespace vallera.tokeniser
                                 indx = i;//store the index in the operator array
                             }
                     }
-                    // Text after the last operator is never added as a token.
-                    if (ii == -1 || indx == -1) break; //last token found
+                    if (ii == -1 || indx == -1) //last token found, the text after the last operator
+                    {
+                        tokens.Add(cscript.Substring(pos));
+                        tokensPos.Add(pos);
+                        break;
+                    }
 
                     //get rid of unnecessary tokens
                     string t1 = cscript.Substring(pos, ii - pos);
@@ -174,8 +178,8 @@ namespace vallera.tokeniser
                         if (tokens[tokens.Count - 1] == globalisers[i])
                         {
                             // Skips the opening mark and finds the closing one. For a quote, a
-                            // closing '"' preceded by '\' is skipped. The closing "\n" of "//" and
-                            // "#region" is kept as its own token.
+                            // closing '"' preceded by an odd number of '\' is skipped. The closing
+                            // "\n" of "//" and "#region" is kept as its own token.
                             pos = ii + globalisers[i].Length;
                             if (pos >= cscript.Length) throw new HRException( "Missing closing 'globalisers' to match at "+GetCharPos(tokensPos.Count -1),true);
 
@@ -185,7 +189,9 @@ namespace vallera.tokeniser
                             {
                                 ii = cscript.IndexOf(globalisers[i + 1], pos2);
                                 if (ii == -1) throw new HRException("Missing closing quotes to match at " + GetCharPos(tokensPos.Count - 1), true);
-                                if (globalisers[i] == "\"" && cscript[ii - 1] == '\\') //is com not \" -> such tokens must be captured as well
+                                int nbBackslashes = 0;
+                                while (globalisers[i] == "\"" && cscript[ii - 1 - nbBackslashes] == '\\') nbBackslashes++;
+                                if (nbBackslashes % 2 == 1) //is com not \" -> such tokens must be captured as well
                                 {
                                     pos2 = ii + 1; continue;
                                 }
@@ -210,8 +216,10 @@ namespace vallera.tokeniser
 
                                     string gut = Uri.EscapeUriString(tokens[tokens.Count-1]);
 
-                                    // "\r\n" is replaced first so that it becomes one newline
-                                    // rather than two.
+                                    // An escaped backslash is set aside first, so that the backslash
+                                    // it leaves does not start another escape. "\r\n" is replaced
+                                    // next so that it becomes one newline rather than two.
+                                    tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\\\\", "\uFFFF");
                                     tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\\r\\n", HRTools.newLine);
                                     tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\\n", HRTools.newLine);
                                     tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\\r", HRTools.newLine);
@@ -223,7 +231,7 @@ namespace vallera.tokeniser
 
 
                                     tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\\\"", "\"");
-                                    tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\\", "\\");
+                                    tokens[tokens.Count - 1] = tokens[tokens.Count - 1].Replace("\uFFFF", "\\");
                                 }                                
                                     
                                 tokensPos.Add(pos);
