@@ -76,41 +76,41 @@ namespace vallera.system
         /// </summary>
         public static void ReplaceNodesRecursive(XmlNode dst, XmlNode src)
         {
-            List<XmlNode> nodes = new List<XmlNode>();
-            List<XmlNode> nodes2 = new List<XmlNode>();
+            List<XmlNode> dstNodes = new List<XmlNode>();
+            List<XmlNode> srcNodes = new List<XmlNode>();
 
-            GetAllNodesRecursive(dst, nodes);
-            GetAllNodesRecursive(src, nodes2);
+            GetAllNodesRecursive(dst, dstNodes);
+            GetAllNodesRecursive(src, srcNodes);
 
             // Only this prefix is cut from src paths, so dst paths must be taken from a tree
             // rooted at the document element with src's root name as the first step.
             string path = GetNodePath(src.ParentNode) + "/";
 
-            for (int j = 0; j < nodes2.Count; j++)
+            for (int j = 0; j < srcNodes.Count; j++)
             {
-                for (int i = 0; i < nodes.Count; i++)
+                for (int i = 0; i < dstNodes.Count; i++)
                 {
-                    string path_dst = GetNodePath(nodes[i]);
+                    string path_dst = GetNodePath(dstNodes[i]);
                     // Recomputed for each dst node even though it depends only on j.
-                    string path_src = GetNodePath(nodes2[j]).Substring(path.Length);
-                    if (path_dst == path_src && nodes[i].Attributes != null)
+                    string path_src = GetNodePath(srcNodes[j]).Substring(path.Length);
+                    if (path_dst == path_src && dstNodes[i].Attributes != null)
                     {
-                        nodes[i].Attributes.RemoveAll();
+                        dstNodes[i].Attributes.RemoveAll();
                         // Walking backwards while prepending keeps src's attribute order. Prepend
                         // is given copies imported into dst's document, so src keeps its own.
-                        for (int k = nodes2[j].Attributes.Count - 1; k >= 0; k--)
-                            nodes[i].Attributes.Prepend((XmlAttribute)nodes[i].OwnerDocument.ImportNode(nodes2[j].Attributes[k], true));
+                        for (int k = srcNodes[j].Attributes.Count - 1; k >= 0; k--)
+                            dstNodes[i].Attributes.Prepend((XmlAttribute)dstNodes[i].OwnerDocument.ImportNode(srcNodes[j].Attributes[k], true));
 
                         // Text is copied only when at least one side holds a single text child.
                         // Nodes with element children keep their own children.
-                        if (((nodes[i].ChildNodes.Count != 1 ||
-                            nodes[i].ChildNodes[0].NodeType != XmlNodeType.Text) &&
-                            (nodes2[j].ChildNodes.Count != 1 ||
-                            nodes2[j].ChildNodes[0].NodeType != XmlNodeType.Text)) ||
-                            nodes[i].SelectSingleNode("*") != null)
+                        if (((dstNodes[i].ChildNodes.Count != 1 ||
+                            dstNodes[i].ChildNodes[0].NodeType != XmlNodeType.Text) &&
+                            (srcNodes[j].ChildNodes.Count != 1 ||
+                            srcNodes[j].ChildNodes[0].NodeType != XmlNodeType.Text)) ||
+                            dstNodes[i].SelectSingleNode("*") != null)
                             continue;
 
-                        nodes[i].InnerText = nodes2[j].InnerText;
+                        dstNodes[i].InnerText = srcNodes[j].InnerText;
                         continue;
                     }
                 }
@@ -204,14 +204,14 @@ namespace vallera.system
 
             List<string> availableAssemblies = new List<string>();
 
-            availableAssemblies.Add(new System.Data.DataException().GetType().Assembly.FullName);
-            availableAssemblies.Add(new Process().GetType().Assembly.FullName);
-            availableAssemblies.Add(new bool().GetType().Assembly.FullName);
-            availableAssemblies.Add(new System.Drawing.Bitmap(1, 1).GetType().Assembly.FullName);
-            availableAssemblies.Add(new MessageQueue().GetType().Assembly.FullName);
-            availableAssemblies.Add(new WebMethodAttribute().GetType().Assembly.FullName);
-            availableAssemblies.Add(new Form().GetType().Assembly.FullName);
-            availableAssemblies.Add(new NameTable().GetType().Assembly.FullName);
+            availableAssemblies.Add(typeof(System.Data.DataException).Assembly.FullName);
+            availableAssemblies.Add(typeof(Process).Assembly.FullName);
+            availableAssemblies.Add(typeof(bool).Assembly.FullName);
+            availableAssemblies.Add(typeof(System.Drawing.Bitmap).Assembly.FullName);
+            availableAssemblies.Add(typeof(MessageQueue).Assembly.FullName);
+            availableAssemblies.Add(typeof(WebMethodAttribute).Assembly.FullName);
+            availableAssemblies.Add(typeof(Form).Assembly.FullName);
+            availableAssemblies.Add(typeof(NameTable).Assembly.FullName);
 
             try
             {
@@ -234,42 +234,42 @@ namespace vallera.system
         /// </summary>
         public static Type GetType(string typeName)
         {
-            string typeName2 = null;
+            string nestedTypeName = null;
             int lastIndex = typeName.LastIndexOf('.');
-            // A name with no dot leaves typeName2 null, so the second lookup queries only the
+            // A name with no dot leaves nestedTypeName null, so the second lookup queries only the
             // assembly string.
             if (lastIndex > 0)
-                typeName2 = typeName.Substring(0, lastIndex) + "+" + typeName.Substring(lastIndex + 1);
+                nestedTypeName = typeName.Substring(0, lastIndex) + "+" + typeName.Substring(lastIndex + 1);
 
             if (typeName == "object")
-                typeName = (new object()).GetType().FullName;
+                typeName = typeof(object).FullName;
             if (typeName == "int")
-                typeName = (0).GetType().FullName;
+                typeName = typeof(int).FullName;
             if (typeName == "float")
-                typeName = (0.0f).GetType().FullName;
+                typeName = typeof(float).FullName;
             if (typeName == "double")
-                typeName = (0.0d).GetType().FullName;
+                typeName = typeof(double).FullName;
             if (typeName == "string")
-                typeName = ("").GetType().FullName;
+                typeName = typeof(string).FullName;
             if (typeName == "bool")
-                typeName = (false).GetType().FullName;
+                typeName = typeof(bool).FullName;
             if (typeName == "char")
-                typeName = ('\0').GetType().FullName;
+                typeName = typeof(char).FullName;
 
             if (typeName == "object[]")
-                typeName = (new object[1]).GetType().FullName;
+                typeName = typeof(object[]).FullName;
             if (typeName == "int[]")
-                typeName = (new int[1]).GetType().FullName;
+                typeName = typeof(int[]).FullName;
             if (typeName == "float[]")
-                typeName = (new float[1]).GetType().FullName;
+                typeName = typeof(float[]).FullName;
             if (typeName == "double[]")
-                typeName = (new double[1]).GetType().FullName;
+                typeName = typeof(double[]).FullName;
             if (typeName == "string[]")
-                typeName = (new string[1]).GetType().FullName;
+                typeName = typeof(string[]).FullName;
             if (typeName == "bool[]")
-                typeName = (new bool[1]).GetType().FullName;
+                typeName = typeof(bool[]).FullName;
             if (typeName == "char[]")
-                typeName = (new char[1]).GetType().FullName;
+                typeName = typeof(char[]).FullName;
 
             string[] assemblies = GetAssemblies();
 
@@ -278,7 +278,7 @@ namespace vallera.system
                 Type theType = Type.GetType(typeName + "," + assemblies[i]);
                 if (theType != null)
                     return theType;
-                theType = Type.GetType(typeName2 + "," + assemblies[i]);
+                theType = Type.GetType(nestedTypeName + "," + assemblies[i]);
                 if (theType != null)
                     return theType;
 
@@ -288,7 +288,7 @@ namespace vallera.system
                     if (theType != null)
                         return theType;
                     // The nested form of the name, relative to the using.
-                    theType = Type.GetType(usings[j] + "." + typeName2 + "," + assemblies[i]);
+                    theType = Type.GetType(usings[j] + "." + nestedTypeName + "," + assemblies[i]);
                     if (theType != null)
                         return theType;
                 }
@@ -309,15 +309,15 @@ namespace vallera.system
                 return pluginToUIName[plugin];
 
             // Throws if the plugin has no "<AssemblyName>.GUI" type. With neither a (bool) nor a
-            // parameterless constructor, cref2 is null and Invoke fails.
+            // parameterless constructor, defaultConstructor is null and Invoke fails.
             Type guiType = plugin.GetType(plugin.GetName().Name + ".GUI", true);
-            System.Reflection.ConstructorInfo cref = guiType.GetConstructor(new System.Type[] { typeof(bool) });
-            System.Reflection.ConstructorInfo cref2 = guiType.GetConstructor(new System.Type[] { });
+            System.Reflection.ConstructorInfo boolConstructor = guiType.GetConstructor(new System.Type[] { typeof(bool) });
+            System.Reflection.ConstructorInfo defaultConstructor = guiType.GetConstructor(new System.Type[] { });
             Form gui = null;
-            if (cref != null)
-                gui = (Form)cref.Invoke(new object[] { true });
+            if (boolConstructor != null)
+                gui = (Form)boolConstructor.Invoke(new object[] { true });
             else
-                gui = (Form)cref2.Invoke(null);
+                gui = (Form)defaultConstructor.Invoke(null);
 
             string s = gui.Text;
             gui.Close();

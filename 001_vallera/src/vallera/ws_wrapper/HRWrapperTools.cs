@@ -18,20 +18,20 @@ namespace vallera.ws_wrapper
 
 		private static HRSupportWS GetHRSupportWS()
 		{
-			HRSupportWS hrSPWS = new HRSupportWS();
-			hrSPWS.ConnectionGroupName = "trash" + grpNameCnt++;
-			hrSPWS.Url = HRConfig.wsUrl + "HRSupportWS.asmx";
-			hrSPWS.Timeout = 1000000;
-            return hrSPWS;
+			HRSupportWS supportWS = new HRSupportWS();
+			supportWS.ConnectionGroupName = "trash" + grpNameCnt++;
+			supportWS.Url = HRConfig.wsUrl + "HRSupportWS.asmx";
+			supportWS.Timeout = 1000000;
+            return supportWS;
 		}
 		
 		private static HRElemFactoryWS GetHRElemFactoryWS()
 		{
-			HRElemFactoryWS hrPCEFWS = new HRElemFactoryWS();
-			hrPCEFWS.ConnectionGroupName = "trash" + grpNameCnt++;
-            hrPCEFWS.Url = HRConfig.wsUrl + "HRElemFactoryWS.asmx";
-			hrPCEFWS.Timeout = 1000000;
-            return hrPCEFWS;
+			HRElemFactoryWS elemFactoryWS = new HRElemFactoryWS();
+			elemFactoryWS.ConnectionGroupName = "trash" + grpNameCnt++;
+            elemFactoryWS.Url = HRConfig.wsUrl + "HRElemFactoryWS.asmx";
+			elemFactoryWS.Timeout = 1000000;
+            return elemFactoryWS;
 		}
 
 		// Wrapper with try
