@@ -142,10 +142,10 @@ namespace vallera.element_manager
 				int j;
 				for (j=0; j<matcher.Count; j++)
 				{
-					int position = element.ContainsEntry(((string[])matcher[j])[0]);
+					int position = element.ContainsEntry(matcher[j][0]);
 					if(position == -1) break;
-					if((((string[])matcher[j])[1] != "") && (((string[])matcher[j])[1] != null))
-						if(element.GetEntryValueAt(position) != ((string[])matcher[j])[1]) break;
+					if((matcher[j][1] != "") && (matcher[j][1] != null))
+						if(element.GetEntryValueAt(position) != matcher[j][1]) break;
 				}
 				if(j != matcher.Count) continue; // it is not the element we are looking for
 
@@ -170,7 +170,7 @@ namespace vallera.element_manager
 			List<string> result = new List<string>();
 			for (int i=0; i<fileArray.Count; i++)
 			{
-				HRElementImpl elem = new HRElementImpl(GetElementUI((string)fileArray[i]));
+				HRElementImpl elem = new HRElementImpl(GetElementUI(fileArray[i]));
 				if(linkedTo == elem.GetEntryValueAt("HRE/Link1to1/ElementIN2"))
 					result.Add(elem.GetEntryValueAt("HRE/Link1to1/ElementIN1"));
 				if(linkedTo == elem.GetEntryValueAt("HRE/Link1to1/ElementIN1"))

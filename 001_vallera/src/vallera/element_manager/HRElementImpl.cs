@@ -153,23 +153,20 @@ namespace vallera.element_manager
 
 			xmlDoc = new XmlDocument ();
 
-			Exception ex;
 			try {
 				// common.xml supplies the shared header fields. The meta element's root is
 				// appended under its root, so it becomes a child of the common root.
 				if (!FileIO.GetFileIO().ReadFile (hrmeta + "common.xml", xmlDoc))
 					throw new HRException ("...", false);
 			} catch (Exception e) {
-				ex = e;
-				throw new HRException ("Failed to load HRMetaElement from " + hrmeta+"common.xml", ex, false);
+				throw new HRException ("Failed to load HRMetaElement from " + hrmeta+"common.xml", e, false);
 			}
 			XmlDocument element = new XmlDocument ();
 			try {
 				if (!FileIO.GetFileIO().ReadFile (hrmeta + metaElement + ".xml", element))
 					throw new HRException ("...", false);
 			} catch (Exception e) {
-				ex = e;
-				throw new HRException ("Failed to load HRMetaElement from " + hrmeta + metaElement, ex, false);
+				throw new HRException ("Failed to load HRMetaElement from " + hrmeta + metaElement, e, false);
 			}
 
 			try {
@@ -186,8 +183,7 @@ namespace vallera.element_manager
 				string Name = metaElement + "_" + GenerateMyId();
 				xmlDoc.GetElementsByTagName ("Name") [0].InnerText = Name;
 			} catch (Exception e) {
-				ex = e;
-				throw new HRException ("Failed to set common values (date,id,...)", ex, false);
+				throw new HRException ("Failed to set common values (date,id,...)", e, false);
 			}
 
 			XmlNode rootdest = xmlDoc.DocumentElement;
@@ -201,9 +197,8 @@ namespace vallera.element_manager
 			HRTools.GetAllNodesRecursive (root, nodes);
 		}
 
-		public void AppendOther(HRElementImpl otherT, string otherEntry, string entry, bool prepend)
+		public void AppendOther(HRElementImpl other, string otherEntry, string entry, bool prepend)
 		{
-			HRElementImpl other = otherT;
 			if (GetEntryIndex (entry) == -1) 
 			{
 				// Missing path segments below an existing first segment are created as plain
@@ -227,18 +222,16 @@ namespace vallera.element_manager
 				}
 
 			}
-			int index;
-			index = GetEntryIndex (entry);
+			int index = GetEntryIndex (entry);
 			XmlNode node = nodes [index];
-			int ind;
-			ind = other.GetEntryIndex (otherEntry);
+			int otherIndex = other.GetEntryIndex (otherEntry);
 			// Throws when otherEntry is absent from the other element, because GetEntryIndex
 			// returns -1.
-			XmlNode nod = other.nodes [ind];
+			XmlNode otherNode = other.nodes [otherIndex];
 			if (prepend)
-				node.PrependChild (xmlDoc.ImportNode (nod, true));
+				node.PrependChild (xmlDoc.ImportNode (otherNode, true));
 			else
-				node.AppendChild (xmlDoc.ImportNode (nod, true));
+				node.AppendChild (xmlDoc.ImportNode (otherNode, true));
 		}
 
 		public void AppendNode(string entry, XmlNode node)
@@ -585,8 +578,7 @@ namespace vallera.element_manager
 
 
 
-				} catch (Exception ex1) {
-					Exception ex = ex1;
+				} catch (Exception ex) {
 					throw new HRException ("Failed to update HRElement history for " + hrElements + element, ex, false);
 				}
 			}
@@ -911,9 +903,9 @@ namespace vallera.element_manager
 					// A fresh instance of the list's meta element supplies the template item used
 					// to grow the list.
 					string metaElement = HRTools.GetNodeMetaElement (GetNodeAt(i));
-					HRElementImpl hr2 = null; 	// used to create a metaelement instance to instantiate an entry for
+					HRElementImpl metaInstance = null; 	// used to create a metaelement instance to instantiate an entry for
 											// expand the list
-					hr2 = new HRElementImpl (HRTools.GetHRElemFactoryWS().Instantiate(metaElement, "UnknownUser", "UnknownCorp"));
+					metaInstance = new HRElementImpl (HRTools.GetHRElemFactoryWS().Instantiate(metaElement, "UnknownUser", "UnknownCorp"));
 
 					string[] entries = HRTools.GetNodePath (GetNodeAt (i)).Split('/');
 					string entryToReplace = "";
@@ -934,11 +926,11 @@ namespace vallera.element_manager
 						if (entryIndex == entries.Length-2)
 							entryToReplace += entries[entryIndex+1];
 					}
-					int entryIdx = hr2.ContainsEntry (entryToReplace);
+					int entryIdx = metaInstance.ContainsEntry (entryToReplace);
 					if (entryIdx == -1)
 						throw new HRException ("Failed to find entry "+entryToReplace+" in MetaElement", false);
 
-					XmlNode metaListNode = hr2.GetNodeAt (entryIdx);
+					XmlNode metaListNode = metaInstance.GetNodeAt (entryIdx);
 					XmlNode listNode = GetNodeAt (i);
 
 					// The template list must hold exactly one prototype child.

@@ -22,7 +22,7 @@ namespace vallera.security
 			List<string> elementArray = HRTools.GetHRElementFactory().GetElementFilesFromMetaUI("Authorisation", hrCorp);
 			for (int i=0; i<elementArray.Count; i++)
 			{
-				HRElementImpl hre = new HRElementImpl(HRTools.GetHRElementFactory().GetElementUI((string)elementArray[i]));
+				HRElementImpl hre = new HRElementImpl(HRTools.GetHRElementFactory().GetElementUI(elementArray[i]));
 				// there is a number instead of "GetEntryValueAt(0)" which is the number of Authorisation elements
 				int nbAuthorisations = int.Parse(hre.GetEntryValueAt("HRE/Authorisation/AuthorisationList")); 
 				for (int j=0; j<nbAuthorisations; j++)

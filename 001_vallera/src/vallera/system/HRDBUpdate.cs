@@ -80,7 +80,7 @@ namespace vallera.system
             if (!needCreation)
                 return false;
 
-            string nn = HRElementFactoryImpl.GetInstance().CreateElement(metaElementName, userName, corpName, null);
+            HRElementFactoryImpl.GetInstance().CreateElement(metaElementName, userName, corpName, null);
             return true;
         }
 

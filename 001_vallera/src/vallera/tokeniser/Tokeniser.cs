@@ -39,7 +39,6 @@ namespace vallera.tokeniser
         /// </summary>
         public string GetCharPos(int i)
         {
-            string script = this.script;
             i = tokensPos[i];
             if (i >= script.Length)
                 throw new HRException("index greater then string length", true);
@@ -213,8 +212,6 @@ namespace vallera.tokeniser
                                 //edit all "shown" special character here
                                 if (globalisers[i] == "\"")
                                 {
-
-                                    string gut = Uri.EscapeUriString(tokens[tokens.Count-1]);
 
                                     // An escaped backslash is set aside first, so that the backslash
                                     // it leaves does not start another escape. "\r\n" is replaced
