@@ -416,7 +416,7 @@ namespace css_plugin.application
 				{					
 					i += 2;
 					object o = DecodeTokens(ref i, -2);
-					Type exType = new Exception().GetType();
+					Type exType = typeof(Exception);
 					if( exType.IsAssignableFrom(o.GetType()) )
 						throw (Exception)o;
 					else
@@ -1025,7 +1025,6 @@ namespace css_plugin.application
 								string[] names = tokeniser.GetTokenAt(i).Split('.');
 								if(ExistsInstance(names[0]))
 								{
-									ret = null;
 									ret = GetInstance(names[0]);
 									for(int j = 1; j < names.Length; j++)
 									{
@@ -1054,7 +1053,7 @@ namespace css_plugin.application
 											if(pif != null)
 												ret = pif.GetValue(ret, null);
 											else if(evf != null)
-												ret = (object)evf;
+												ret = evf;
 											else if(fif != null)
 												ret = fif.GetValue(ret);
 											else
@@ -2380,7 +2379,7 @@ namespace css_plugin.application
 			return false;
 		}
 		
-		private Function GetFunctionAndSetScope(string name)
+		private Function GetFunction(string name)
 		{
 			Scope scope = currentScope;
 			while(true)
@@ -2438,7 +2437,7 @@ namespace css_plugin.application
 				throw new HRScriptExc("Function called outsise 'class' or 'object' scope" + tokeniser.GetCharPos(tp), tp);
 			
 			Scope saveScope = currentScope;
-			Function fn = GetFunctionAndSetScope(name);
+			Function fn = GetFunction(name);
 			// If the function is not found and the object derives from a .NET class, the call goes
 			// by reflection to the wrapped base object.
 			if(fn == null && currentScope.scopeType == "object" && currentScope.baseClass != null)

@@ -42,8 +42,8 @@ namespace css_plugin.presentation
             // Call HRTools.ConfigureGUI for PPC (smartphone) style
             HRTools.ConfigureGUI(this);
             // Bug in PPC requires double calls to this function.
-            menuItem10_Click(null, null);
-            menuItem10_Click(null, null);
+            menuToggle_Click(null, null);
+            menuToggle_Click(null, null);
 
             // Each file in UserPlugins becomes one menu item, whose text is the path minus the
             // folder and its separator.
@@ -51,11 +51,11 @@ namespace css_plugin.presentation
             string[] filePaths = Directory.GetFiles(userPath);
             for (int i=0; i<filePaths.Length; i++)
             {
-                // Add a user plugin onto the "hrpross" menu, for running
-                MenuItem hrpross = new MenuItem();
-                hrpross.Text=filePaths[i].Substring(userPath.Length+1);
-                hrpross.Click+=new EventHandler(hrUserPlugins_Click);
-                userPlugins.MenuItems.Add(hrpross);
+                // Add a user plugin onto the UserPlugins menu, for running
+                MenuItem userPluginItem = new MenuItem();
+                userPluginItem.Text=filePaths[i].Substring(userPath.Length+1);
+                userPluginItem.Click+=new EventHandler(hrUserPlugins_Click);
+                userPlugins.MenuItems.Add(userPluginItem);
             }
         }
 
@@ -281,7 +281,7 @@ namespace css_plugin.presentation
         protected override void menuHelpManual_Click(object sender, System.EventArgs e)
         {
             string fPath = HRConfig.pluginsFolder + "css_plugin_resources\\manual\\index.htm";
-            System.Diagnostics.Process TheProcess = System.Diagnostics.Process.Start("iexplore", "\"" + fPath + "\"");            
+            System.Diagnostics.Process.Start("iexplore", "\"" + fPath + "\"");            
         }
     }
 }

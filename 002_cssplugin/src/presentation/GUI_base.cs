@@ -20,7 +20,7 @@ namespace css_plugin.presentation
         /// <summary>
         /// Takes the menu off and puts it back, so two calls leave it as it was.
         /// </summary>
-        protected void menuItem10_Click(object sender, EventArgs e)
+        protected void menuToggle_Click(object sender, EventArgs e)
         {
             Menu = (Menu == null) ? mainMenu1 : null;
         }

@@ -45,20 +45,20 @@ namespace css_plugin.presentation
                     MethodInfo[] methods = types[i].GetMethods();
                     for (int m = 0; m < methods.Length; m++)
                     {
-                        string xxx = "METHODE: ";
+                        string temp = "METHODE: ";
                         if (methods[m].IsStatic)
-                            xxx += "Static ";
-                        xxx += methods[m].ReturnType.FullName + " ";
-                        xxx += methods[m].Name + "(";
+                            temp += "Static ";
+                        temp += methods[m].ReturnType.FullName + " ";
+                        temp += methods[m].Name + "(";
                         ParameterInfo[] parameters = methods[m].GetParameters();
                         for (int p = 0; p < parameters.Length; p++)
                         {
-                            xxx += "(" + parameters[p].ParameterType.FullName + ")" + parameters[p].Name;
+                            temp += "(" + parameters[p].ParameterType.FullName + ")" + parameters[p].Name;
                             if (p < parameters.Length - 1)
-                                xxx += ",";
+                                temp += ",";
                         }
-                        xxx += ")";
-                        typeList.Add(xxx);
+                        temp += ")";
+                        typeList.Add(temp);
                     }
                 }
             }
@@ -91,13 +91,13 @@ namespace css_plugin.presentation
             List<string> typeList = new List<string>();
             // Type.GetType with "TypeName,AssemblyName" resolves types outside the calling
             // assembly; it returns null when not found, so callers must check for null.
-            Type _type = Type.GetType(typeStr + "," + assemblyStr);
-            if (_type == null)
+            Type type = Type.GetType(typeStr + "," + assemblyStr);
+            if (type == null)
                 return null;
             typeList.Add("*** Constructors *****");
             // Only public members are listed, since the parameterless reflection overloads are
             // used throughout.
-            ConstructorInfo[] constructors = _type.GetConstructors();
+            ConstructorInfo[] constructors = type.GetConstructors();
             for (int i = 0; i < constructors.Length; i++)
             {
                 string temp = "";
@@ -117,7 +117,7 @@ namespace css_plugin.presentation
                 typeList.Add(temp);
             }
             typeList.Add("***** Methods ********");
-            MethodInfo[] methods = _type.GetMethods();
+            MethodInfo[] methods = type.GetMethods();
             for (int m = 0; m < methods.Length; m++)
             {
                 string temp = "";
@@ -136,7 +136,7 @@ namespace css_plugin.presentation
                 typeList.Add(temp);
             }
             typeList.Add("**** Properties ******");
-            PropertyInfo[] properties = _type.GetProperties();
+            PropertyInfo[] properties = type.GetProperties();
             for (int p = 0; p < properties.Length; p++)
             {
                 string temp = "";
@@ -148,7 +148,7 @@ namespace css_plugin.presentation
                 typeList.Add(temp);
             }
             typeList.Add("****** Fields ********");
-            FieldInfo[] fields = _type.GetFields();
+            FieldInfo[] fields = type.GetFields();
             for (int f = 0; f < fields.Length; f++)
             {
                 string temp = "";
